@@ -65,5 +65,16 @@ namespace Isola.Properties {
                 this["Opening"] = value;
             }
         }
+        
+        /// <summary>
+        /// Mono saves a setting still at its default as an empty value, which a string setting then
+        /// reads back; so every value is set anew before it is saved.
+        /// </summary>
+        public override void Save() {
+            foreach (global::System.Configuration.SettingsPropertyValue value in this.PropertyValues) {
+                value.PropertyValue = value.PropertyValue;
+            }
+            base.Save();
+        }
     }
 }
