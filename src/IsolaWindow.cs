@@ -797,12 +797,20 @@ namespace Isola {
         FeldBerechnen(Program.iSpFeldX, Program.iSpFeldY, Resources.Blocking);
       } else {
         timTimer.Enabled = false;
-        FindControl(Program.pCoPoint).Hide();
+        // With no free square next to the player, pCoPoint is (0,0) on the border: nothing to hide.
+        FindControl(Program.pCoPoint)?.Hide();
         Program.iFeld[Program.pCoPoint.X, Program.pCoPoint.Y] = FieldType.Blockade;
         Program.bCoSetzeFeld = true;
         Program.bComputerIstAmZug = false;
+        // Check toggles bSP only when a new game starts; then 1 means that the computer opens it.
         // On -1 the form has already been closed, so the status label is left alone.
-        if(Check() != -1) {
+        Boolean bSP = Program.bSP;
+        Int32 next = Check();
+        if(next == 1 && Program.bSP != bSP) {
+          timTimer.Enabled = true;
+          Program.bComputerIstAmZug = true;
+          FeldBerechnen(Program.iCoFeldX, Program.iCoFeldY, Resources.SetTo);
+        } else if(next != -1) {
           stbInfo.Text = Resources.SetToken;
         }
       }

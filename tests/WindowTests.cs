@@ -96,22 +96,55 @@ namespace Isola.Tests
     static String Answer(DialogResult result, Action action)
     {
       String text = null;
-      Timer timer = new Timer { Interval = 50 };
-      timer.Tick += delegate {
-        foreach(Form f in Application.OpenForms) {
-          FieldInfo message = f.GetType().GetField("msgbox_text", Hidden);
-          if(message == null)
-            continue;
-          text = (String)message.GetValue(f);
-          timer.Stop();
-          f.DialogResult = result;
-          return;
-        }
-      };
-      timer.Start();
-      action();
-      timer.Dispose();
+      using(Timer timer = new Timer { Interval = 50 }) {
+        timer.Tick += delegate {
+          foreach(Form f in Application.OpenForms) {
+            FieldInfo message = f.GetType().GetField("msgbox_text", Hidden);
+            if(message == null)
+              continue;
+            text = (String)message.GetValue(f);
+            timer.Stop();
+            f.DialogResult = result;
+            return;
+          }
+        };
+        timer.Start();
+        action();
+      }
       return text;
+    }
+
+    /// <summary>
+    /// The player moves and removes the computer's last free neighbour.
+    /// </summary>
+    String PlayerBoxesTheComputerIn(DialogResult answer)
+    {
+      Lay("......#C",
+          "....P..#",
+          "........",
+          "........",
+          "........",
+          "........");
+      Click(5, 1);
+      return Answer(answer, () => Click(7, 2));
+    }
+
+    /// <summary>
+    /// The player moves next to the corner, and in its turn the computer removes the player's last
+    /// free neighbour.
+    /// </summary>
+    String ComputerBoxesThePlayerIn(DialogResult answer)
+    {
+      Lay(".#......",
+          "P.......",
+          "........",
+          "........",
+          "........",
+          ".......C");
+      Click(1, 1);
+      Click(1, 2);
+      Tick();
+      return Answer(answer, Tick);
     }
 
     void AssertNewBoard()
@@ -197,15 +230,7 @@ namespace Isola.Tests
     [Fact]
     public void PlayerWinsAndYesLaysANewBoardThePlayerOpens()
     {
-      Lay("......#C",
-          "....P..#",
-          "........",
-          "........",
-          "........",
-          "........");
-      Click(5, 1);
-      String message = Answer(DialogResult.Yes, () => Click(7, 2));
-      Assert.Equal("Der Spieler hat gewonnen. Noch ein Spiel?", message);
+      Assert.Equal("Der Spieler hat gewonnen. Noch ein Spiel?", PlayerBoxesTheComputerIn(DialogResult.Yes));
       AssertNewBoard();
       Assert.False(Get<Timer>("timTimer").Enabled);
       Assert.Equal("Ziehen Sie Ihre Figur.", Status);
@@ -214,17 +239,7 @@ namespace Isola.Tests
     [Fact]
     public void ComputerWinsAndNoEndsTheProgram()
     {
-      Lay(".#......",
-          "P.......",
-          "........",
-          "........",
-          "........",
-          ".......C");
-      Click(1, 1);
-      Click(1, 2);
-      Tick();
-      String message = Answer(DialogResult.No, Tick);
-      Assert.Equal("Der Computer hat gewonnen. Noch ein Spiel?", message);
+      Assert.Equal("Der Computer hat gewonnen. Noch ein Spiel?", ComputerBoxesThePlayerIn(DialogResult.No));
       Assert.True(window.IsDisposed);
       Assert.True(Program.bExit);
     }
@@ -236,14 +251,32 @@ namespace Isola.Tests
       Assert.False(Get<ToolStripMenuItem>("menGambler").Checked);
       Assert.True(Get<ToolStripMenuItem>("menInTurn").Checked);
       Assert.Equal(2, Settings.Default.Opening);
-      Lay("......#C",
-          "....P..#",
-          "........",
-          "........",
+      PlayerBoxesTheComputerIn(DialogResult.Yes);
+      AssertNewBoard();
+      Assert.True(Program.bComputerIstAmZug);
+      Assert.True(Get<Timer>("timTimer").Enabled);
+    }
+
+    [Fact]
+    public void ComputerMovingOntoThePlayersLastNeighbourWins()
+    {
+      Lay(".#......",
+          "P.##....",
+          ".#C#....",
+          ".###....",
           "........",
           "........");
-      Click(5, 1);
-      Answer(DialogResult.Yes, () => Click(7, 2));
+      Click(1, 1);
+      Click(1, 2);
+      Tick();
+      Assert.Equal("Der Computer hat gewonnen. Noch ein Spiel?", Answer(DialogResult.No, Tick));
+    }
+
+    [Fact]
+    public void AlternatelyTheComputerOpensAfterWinningOnItsTurn()
+    {
+      Get<ToolStripMenuItem>("menInTurn").PerformClick();
+      ComputerBoxesThePlayerIn(DialogResult.Yes);
       AssertNewBoard();
       Assert.True(Program.bComputerIstAmZug);
       Assert.True(Get<Timer>("timTimer").Enabled);
