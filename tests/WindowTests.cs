@@ -287,7 +287,6 @@ namespace Isola.Tests
     {
       foreach(ToolStripItem item in new ToolStripItem[] { Get<ToolStripMenuItem>("menNew"), Get<ToolStripButton>("tsbNew") }) {
         Click(2, 3);
-        Click(1, 1);
         item.PerformClick();
         AssertNewBoard();
       }
