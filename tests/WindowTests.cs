@@ -348,11 +348,14 @@ namespace Isola.Tests
     {
       Settings.Default.Reset();
       Get<ToolStripMenuItem>("menAdvanced").PerformClick();
-      Get<ToolStripMenuItem>("menInTurn").PerformClick();
       Settings.Default.Reload();
       Assert.Equal(2, Settings.Default.Level);
+      Get<ToolStripMenuItem>("menInTurn").PerformClick();
+      Settings.Default.Reload();
       Assert.Equal(2, Settings.Default.Opening);
-      Assert.Equal("de", Settings.Default.LangID);
+      Get<ToolStripMenuItem>("menEnglish").PerformClick();
+      Settings.Default.Reload();
+      Assert.Equal("en", Settings.Default.LangID);
     }
   }
 }
