@@ -47,7 +47,8 @@ namespace Isola
         // on top, giving a bevelled edge.
         for (int j = 3; j >= 0; j--)
         {
-          pe.Graphics.FillRectangle(new SolidBrush(Color.FromArgb(0, 160 - 16 * j, 0)), j, j, x, y);
+          using (SolidBrush br = new SolidBrush(Color.FromArgb(0, 160 - 16 * j, 0)))
+            pe.Graphics.FillRectangle(br, j, j, x, y);
         }
 
         if (_field != FieldType.Standard)
@@ -73,6 +74,7 @@ namespace Isola
                 break;
             }
             pe.Graphics.FillEllipse(b, j + 1, j + 1, x, y);
+            b.Dispose();
           }
         }
       }

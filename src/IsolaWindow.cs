@@ -656,6 +656,9 @@ namespace Isola {
 
       Program.bSpEntferneFeld = false;
       Program.bCoSetzeFeld = true;
+      // A computer's turn still running belongs to the old board.
+      timTimer.Enabled = false;
+      Program.bComputerIstAmZug = false;
 
       // Rows 0 and 9 and columns 0 and 7 of the array stay Blockade as a border. Because of this
       // border, the ±1 lookups in Check and FeldBerechnen never leave the array for any square on
