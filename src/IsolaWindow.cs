@@ -473,9 +473,9 @@ namespace Isola {
         // same applies the other way round for coWin.
         if(MessageBox.Show(this, String.Format(Resources.OneMoreGame, coWin ? Resources.Player : Resources.Computer), "Isola", MessageBoxButtons.YesNo, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1) == DialogResult.Yes) {
           menNew_Click(null, null);
-          // With Opening 1 the player always starts. Otherwise the starter alternates each game
+          // With Opening.SpImmer the player always starts. Otherwise the starter alternates each game
           // through bSP.
-          if(Isola.Properties.Settings.Default.Opening == 1)
+          if(Isola.Properties.Settings.Default.Opening == (Int32)Opening.SpImmer)
             return 0;
           Program.bSP = !Program.bSP;
           return Convert.ToInt32(Program.bSP);
@@ -543,7 +543,7 @@ namespace Isola {
 
       // Level 2 adds the third ring and level 3 the fourth. A square reachable along several paths
       // is counted once per path, so squares with many routes through them score higher.
-      if(Isola.Properties.Settings.Default.Level > 1) {
+      if(Isola.Properties.Settings.Default.Level > (Int32)Level.Novice) {
         for(k = 1; k <= iNumber[0]; k++) {
           for(n = 1; n <= iArray[0, k, 0]; n++) {
             z = 0;
@@ -569,7 +569,7 @@ namespace Isola {
 
       Int32 o, p, r, s;
 
-      if(Isola.Properties.Settings.Default.Level > 2) {
+      if(Isola.Properties.Settings.Default.Level > (Int32)Level.Advanced) {
         for(k = 1; k <= iNumber[0]; k++) {
           for(n = 1; n <= iArray[0, k, 0]; n++) {
             for(o = 1; o <= iArray[0, k, n]; o++) {
