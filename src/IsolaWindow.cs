@@ -32,7 +32,7 @@ namespace Isola {
     private ToolStripMenuItem menAdvanced;
     private ToolStripMenuItem menProfessional;
     private ToolStripSeparator toolStripSeparator2;
-    private ToolStripMenuItem menGambler;
+    private ToolStripMenuItem menPlayerAlways;
     private ToolStripMenuItem menInTurn;
     private ToolStripSeparator toolStripSeparator3;
     private ToolStripMenuItem menLanguage;
@@ -69,7 +69,7 @@ namespace Isola {
       this.menAdvanced = new ToolStripMenuItem();
       this.menProfessional = new ToolStripMenuItem();
       this.toolStripSeparator2 = new ToolStripSeparator();
-      this.menGambler = new ToolStripMenuItem();
+      this.menPlayerAlways = new ToolStripMenuItem();
       this.menInTurn = new ToolStripMenuItem();
       this.toolStripSeparator3 = new ToolStripSeparator();
       this.menLanguage = new ToolStripMenuItem();
@@ -148,7 +148,7 @@ namespace Isola {
             this.menAdvanced,
             this.menProfessional,
             this.toolStripSeparator2,
-            this.menGambler,
+            this.menPlayerAlways,
             this.menInTurn,
             this.toolStripSeparator3,
             this.menLanguage});
@@ -184,13 +184,13 @@ namespace Isola {
       resources.ApplyResources(this.toolStripSeparator2, "toolStripSeparator2");
       this.toolStripSeparator2.Name = "toolStripSeparator2";
 
-      this.menGambler.AccessibleDescription = null;
-      this.menGambler.AccessibleName = null;
-      resources.ApplyResources(this.menGambler, "menGambler");
-      this.menGambler.BackgroundImage = null;
-      this.menGambler.Name = "menGambler";
-      this.menGambler.ShortcutKeyDisplayString = null;
-      this.menGambler.Click += new System.EventHandler(this.menGambler_Click);
+      this.menPlayerAlways.AccessibleDescription = null;
+      this.menPlayerAlways.AccessibleName = null;
+      resources.ApplyResources(this.menPlayerAlways, "menPlayerAlways");
+      this.menPlayerAlways.BackgroundImage = null;
+      this.menPlayerAlways.Name = "menPlayerAlways";
+      this.menPlayerAlways.ShortcutKeyDisplayString = null;
+      this.menPlayerAlways.Click += new System.EventHandler(this.menPlayerAlways_Click);
 
       this.menInTurn.AccessibleDescription = null;
       this.menInTurn.AccessibleName = null;
@@ -396,7 +396,7 @@ namespace Isola {
     private void SetWechsel(Opening open)
     {
       Boolean spImmer = open == Opening.SpImmer;
-      this.menGambler.Checked = spImmer;
+      this.menPlayerAlways.Checked = spImmer;
       this.menInTurn.Checked = !spImmer;
       // With the player always starting, bSP is reset so the next game does not start with the
       // computer.
@@ -660,7 +660,7 @@ namespace Isola {
       timTimer.Enabled = false;
       Program.bComputerIstAmZug = false;
 
-      // Rows 0 and 9 and columns 0 and 7 of the array stay Blockade as a border. Because of this
+      // Columns 0 and 9 and rows 0 and 7 of the array stay Blockade as a border. Because of this
       // border, the ±1 lookups in Check and FeldBerechnen never leave the array for any square on
       // the 8×6 board.
       for(i = 0; i <= 9; i++) {
@@ -703,7 +703,7 @@ namespace Isola {
       SetLevel(Level.Professional);
     }
 
-    private void menGambler_Click(Object sender, EventArgs e)
+    private void menPlayerAlways_Click(Object sender, EventArgs e)
     {
       SetWechsel(Opening.SpImmer);
     }

@@ -248,7 +248,7 @@ namespace Isola.Tests
     public void AlternatelyTheComputerOpensTheNextGame()
     {
       Get<ToolStripMenuItem>("menInTurn").PerformClick();
-      Assert.False(Get<ToolStripMenuItem>("menGambler").Checked);
+      Assert.False(Get<ToolStripMenuItem>("menPlayerAlways").Checked);
       Assert.True(Get<ToolStripMenuItem>("menInTurn").Checked);
       Assert.Equal(2, Settings.Default.Opening);
       PlayerBoxesTheComputerIn(DialogResult.Yes);
