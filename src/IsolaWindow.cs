@@ -398,10 +398,10 @@ namespace Isola {
       Boolean spImmer = open == Opening.SpImmer;
       this.menPlayerAlways.Checked = spImmer;
       this.menInTurn.Checked = !spImmer;
-      // With the player always starting, bSP is reset so the next game does not start with the
-      // computer.
+      // With the player always starting, bCoBeginnt is reset so the next game does not start with
+      // the computer.
       if(spImmer)
-        Program.bSP = false;
+        Program.bCoBeginnt = false;
       if(Isola.Properties.Settings.Default.Opening != (Int32)open) {
         Isola.Properties.Settings.Default.Opening = (Int32)open;
         Isola.Properties.Settings.Default.Save();
@@ -473,12 +473,12 @@ namespace Isola {
         // same applies the other way round for coWin.
         if(MessageBox.Show(this, String.Format(Resources.OneMoreGame, coWin ? Resources.Player : Resources.Computer), "Isola", MessageBoxButtons.YesNo, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1) == DialogResult.Yes) {
           menNew_Click(null, null);
-          // With Opening.SpImmer the player always starts. Otherwise the starter alternates each game
-          // through bSP.
+          // With Opening.SpImmer the player always starts. Otherwise the starter alternates each
+          // game through bCoBeginnt.
           if(Isola.Properties.Settings.Default.Opening == (Int32)Opening.SpImmer)
             return 0;
-          Program.bSP = !Program.bSP;
-          return Convert.ToInt32(Program.bSP);
+          Program.bCoBeginnt = !Program.bCoBeginnt;
+          return Convert.ToInt32(Program.bCoBeginnt);
         }
         Close();
         return -1;
@@ -805,11 +805,12 @@ namespace Isola {
         Program.iFeld[Program.pCoPoint.X, Program.pCoPoint.Y] = FieldType.Blockade;
         Program.bCoSetzeFeld = true;
         Program.bComputerIstAmZug = false;
-        // Check toggles bSP only when a new game starts; then 1 means that the computer opens it.
+        // Check toggles bCoBeginnt only when a new game starts; then 1 means that the computer
+        // opens it.
         // On -1 the form has already been closed, so the status label is left alone.
-        Boolean bSP = Program.bSP;
+        Boolean bCoBeginnt = Program.bCoBeginnt;
         Int32 next = Check();
-        if(next == 1 && Program.bSP != bSP) {
+        if(next == 1 && Program.bCoBeginnt != bCoBeginnt) {
           timTimer.Enabled = true;
           Program.bComputerIstAmZug = true;
           FeldBerechnen(Program.iCoFeldX, Program.iCoFeldY, Resources.SetTo);

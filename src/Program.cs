@@ -33,7 +33,7 @@ namespace Isola
 
     internal static int iSpFeldX, iSpFeldY, iCoFeldX, iCoFeldY;
     internal static bool bExit = false;
-    internal static bool bSP = false;
+    internal static bool bCoBeginnt = false;
     internal static bool bSpEntferneFeld = false;
     internal static bool bCoSetzeFeld = true;
     internal static bool bComputerIstAmZug = false;

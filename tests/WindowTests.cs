@@ -26,7 +26,7 @@ namespace Isola.Tests
       Settings.Default.Level = 1;
       Settings.Default.Opening = 1;
       Program.pWinPt = null;
-      Program.bSP = Program.bComputerIstAmZug = false;
+      Program.bCoBeginnt = Program.bComputerIstAmZug = false;
       window = Open();
     }
 
